@@ -1,5 +1,4 @@
 using PelvaZo.Models.Identity;
-using PelvaZo.Resources.ResourceLocator;
 using PelvaZo.Services;
 using Prism.Commands;
 using Prism.Mvvm;

@@ -1,6 +1,5 @@
 using PelvaZo.Core.Enums;
 using PelvaZo.Navigation;
-using PelvaZo.Resources.ResourceLocator;
 using PelvaZo.Services.Dto.Models;
 using PelvaZo.Services.Interfaces;
 using Prism.Commands;

@@ -6,7 +6,6 @@ using PelvaZo.Core.Identity;
 using PelvaZo.Core.Interfaces;
 using PelvaZo.Extensions;
 using PelvaZo.Navigation;
-using PelvaZo.Resources.ResourceLocator;
 using PelvaZo.Services;
 using PelvaZo.Services.Dto.Identity;
 using PelvaZo.Services.Dto.Models;

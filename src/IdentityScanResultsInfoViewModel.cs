@@ -5,6 +5,7 @@ using PelvaZo.Models.Identity;
 using PelvaZo.Services;
 using PelvaZo.Services.Dto.Models;
 using PelvaZo.Services.Interfaces;
+using PelvaZo.Views;
 using Prism.Commands;
 using Prism.Common;
 using Prism.Mvvm;

@@ -7,6 +7,7 @@ using PelvaZo.Services;
 using PelvaZo.Services.Builders;
 using PelvaZo.Services.Dto.Models;
 using PelvaZo.Services.Interfaces;
+using PelvaZo.Views;
 using Prism.Commands;
 using Prism.Common;
 using Prism.Mvvm;

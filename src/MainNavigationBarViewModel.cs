@@ -2,7 +2,6 @@ using PelvaZo.Core.Enums;
 using PelvaZo.Core.Events;
 using PelvaZo.Events;
 using PelvaZo.Extensions;
-using PelvaZo.Interfaces;
 using PelvaZo.Services;
 using PelvaZo.Services.Dto;
 using PelvaZo.Services.Enums;

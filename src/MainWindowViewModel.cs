@@ -3,25 +3,17 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using PelvaZo.Helpers;
 using PelvaZo.Services;
 using PelvaZo.Services.Enums;
 using PelvaZo.Services.Interfaces;
-using PelvaZo.Interfaces;
-using PelvaZo.Partners;
 using Microsoft.Extensions.Logging;
-using PelvaZo.Data.RemediationState;
 using PelvaZo.Extensions;
-using PelvaZo.ViewModels.Dialogs;
-using PelvaZo.Ioc;
 using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
 using PelvaZo.Core;
 using PelvaZo.Core.Interfaces;
-using PelvaZo.Core.Logging;
 using PelvaZo.Core.Enums;
-using PelvaZo.Core.Models;
 using PelvaZo.Events;
 using PelvaZo.Events.Dialogs;
 using PelvaZo.Views;
@@ -32,7 +24,6 @@ using PelvaZo.Core.Events;
 using PelvaZo.Enums;
 using Prism.Commands;
 using static PelvaZo.Enums.Enums;
-using static PelvaZo.Constants.ApplicationConstants.AutomationConstants;
 
 namespace PelvaZo.ViewModels
 {

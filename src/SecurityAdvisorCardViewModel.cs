@@ -3,7 +3,6 @@ using PelvaZo.Core.Interfaces;
 using PelvaZo.Enums;
 using PelvaZo.Events;
 using PelvaZo.Extensions;
-using PelvaZo.Interfaces;
 using PelvaZo.Services;
 using PelvaZo.Services.Interfaces;
 using Prism.Commands;

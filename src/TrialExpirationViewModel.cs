@@ -12,7 +12,6 @@ using PelvaZo.Services.Dto.Models;
 using PelvaZo.Services.Enums;
 using PelvaZo.Services.Interfaces;
 using Microsoft.Extensions.Logging;
-using Microsoft.Xaml.Behaviors.Core;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;

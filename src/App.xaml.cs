@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace PelvaZo
+{
+    public partial class App : Application
+    {
+    }
+}

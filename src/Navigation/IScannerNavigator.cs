@@ -1,0 +1,7 @@
+namespace PelvaZo.Navigation
+{
+    public interface IScannerNavigator
+    {
+        bool ShowThreatsPage { get; }
+    }
+}

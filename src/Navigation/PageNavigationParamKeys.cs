@@ -1,0 +1,7 @@
+namespace PelvaZo.Navigation
+{
+    public static class PageNavigationParamKeys
+    {
+        public const string PreferredPage = "preferredPage";
+    }
+}

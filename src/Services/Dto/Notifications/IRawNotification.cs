@@ -1,0 +1,7 @@
+namespace PelvaZo.Services.Dto.Notifications
+{
+    public interface IRawNotification
+    {
+        int NotificationType { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace PelvaZo.Services.Interfaces
+{
+    public interface IEnvironmentService
+    {
+        string MyAccountURL { get; }
+
+        string SupportToolUrl { get; }
+    }
+}

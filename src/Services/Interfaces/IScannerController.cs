@@ -1,0 +1,9 @@
+using System;
+
+namespace PelvaZo.Services.Interfaces
+{
+    public interface IScannerController
+    {
+        DateTime? GetLastScanTime();
+    }
+}

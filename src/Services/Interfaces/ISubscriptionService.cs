@@ -1,0 +1,7 @@
+namespace PelvaZo.Services.Interfaces
+{
+    public interface ISubscriptionService
+    {
+        bool ShowSubscriptionExpirationModal();
+    }
+}

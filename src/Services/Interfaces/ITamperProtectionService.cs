@@ -1,0 +1,12 @@
+namespace PelvaZo.Services.Interfaces
+{
+    /// <summary>
+    /// Tamper protection can lock parts of the program behind a password.
+    /// </summary>
+    public interface ITamperProtectionService
+    {
+        bool IsMySubscriptionLocked(bool askForPassword);
+
+        bool IsSettingsNodeLocked(bool askForPassword);
+    }
+}

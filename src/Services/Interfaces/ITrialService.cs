@@ -1,0 +1,9 @@
+namespace PelvaZo.Services.Interfaces
+{
+    public interface ITrialService
+    {
+        int GetTrialExpirationDays();
+
+        bool ShowTrialExpirationModal();
+    }
+}

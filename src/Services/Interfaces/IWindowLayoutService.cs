@@ -1,0 +1,6 @@
+namespace PelvaZo.Services.Interfaces
+{
+    public interface IWindowLayoutService
+    {
+    }
+}
