@@ -5,5 +5,7 @@ namespace PelvaZo.Services.Interfaces
         string MyAccountURL { get; }
 
         string SupportToolUrl { get; }
+
+        string CartBaseUrl { get; }
     }
 }

@@ -1,0 +1,8 @@
+using PelvaZo.Services.Interfaces;
+
+namespace PelvaZo.Services
+{
+    public class WindowLayoutService : IWindowLayoutService
+    {
+    }
+}
