@@ -1,8 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Windows;
+using Microsoft.Extensions.DependencyInjection;
+using PelvaZo.Events;
+using PelvaZo.ViewModels;
+using PelvaZo.Views;
+using Prism.Events;
+using Prism.Regions;
+using Prism.Services.Dialogs;
 
 namespace PelvaZo
 {
+    /// <summary>
+    /// The composition root: builds the services, registers the views under their navigation
+    /// names and shows the main window.
+    /// </summary>
     public partial class App : Application
     {
+        /// <summary>
+        /// Navigation name to view type and view model type; a view without a view model shows
+        /// its title only.
+        /// </summary>
+        private static readonly Dictionary<string, (Type View, Type ViewModel)> Views = new()
+        {
+            { nameof(MainHeaderView), (typeof(MainHeaderView), typeof(MainHeaderViewModel)) },
+            { nameof(MainNavigationBarView), (typeof(MainNavigationBarView), typeof(MainNavigationBarViewModel)) },
+            { nameof(DashboardView), (typeof(DashboardView), typeof(SecurityAdvisorCardViewModel)) },
+            { nameof(DashboardWithBlogView), (typeof(DashboardWithBlogView), typeof(SecurityAdvisorCardViewModel)) },
+            { nameof(DashboardTeamsView), (typeof(DashboardTeamsView), typeof(SecurityAdvisorCardViewModel)) },
+            { nameof(LearnView), (typeof(LearnView), typeof(LearnViewModel)) },
+            { nameof(AboutView), (typeof(AboutView), null) },
+            { nameof(HelpView), (typeof(HelpView), null) },
+            { nameof(NotificationsView), (typeof(NotificationsView), null) },
+            { nameof(MySubscriptionView), (typeof(MySubscriptionView), null) },
+            { nameof(ScannerView), (typeof(ScannerView), null) },
+            { nameof(TrustedAdvisorView), (typeof(TrustedAdvisorView), null) },
+            { nameof(VPNConnectionRulesView), (typeof(VPNConnectionRulesView), null) },
+            { nameof(WelcomeTutorialView), (typeof(WelcomeTutorialView), null) },
+            { nameof(SubscriptionExpiredView), (typeof(SubscriptionExpiredView), null) },
+            { nameof(ActivateSubscriptionView), (typeof(ActivateSubscriptionView), null) },
+            { nameof(ClaimTrialTipsWindowView), (typeof(ClaimTrialTipsWindowView), null) },
+            { nameof(DraberiaPremiumView), (typeof(DraberiaPremiumView), null) },
+            { nameof(SubscriptionExpirationView), (typeof(SubscriptionExpirationView), null) },
+            { nameof(TrialRequestLoaderView), (typeof(TrialRequestLoaderView), null) },
+            { nameof(ServiceNotRespondingDialogView), (typeof(ServiceNotRespondingDialogView), null) },
+            { nameof(CheckForUpdatesView), (typeof(CheckForUpdatesView), null) },
+            { nameof(WelcomeToMb5View), (typeof(WelcomeToMb5View), null) },
+            { nameof(SettingsView), (typeof(SettingsView), null) }
+        };
+
+        private ServiceProvider _services;
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            var services = new ServiceCollection().AddPelvaZoServices(
+                Path.Combine(AppContext.BaseDirectory, "customizations.json"),
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PelvaZo"));
+            services.AddSingleton(new RegionManager(CreateView));
+            services.AddSingleton<IRegionManager>(p => p.GetRequiredService<RegionManager>());
+            services.AddSingleton<IDialogService>(new DialogService(CreateView));
+            _services = services.BuildServiceProvider();
+
+            RegionHost.RegionManager = _services.GetRequiredService<RegionManager>();
+            var eventAggregator = _services.GetRequiredService<IEventAggregator>();
+            var mainWindow = new MainWindow { DataContext = ActivatorUtilities.CreateInstance<MainWindowViewModel>(_services) };
+            mainWindow.Activated += (_, _) => eventAggregator.GetEvent<MainWindowActivated>().Publish();
+            mainWindow.Closed += (_, _) => eventAggregator.GetEvent<MainWindowClosed>().Publish();
+            eventAggregator.GetEvent<MainWindowCloseRequested>().Subscribe(_ => mainWindow.Close(), ThreadOption.UIThread);
+
+            MainWindow = mainWindow;
+            mainWindow.Show();
+            eventAggregator.GetEvent<MainWindowOpened>().Publish();
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            _services?.Dispose();
+            base.OnExit(e);
+        }
+
+        /// <summary>
+        /// Creates the view registered under the name, with a new view model as its DataContext.
+        /// </summary>
+        private (object View, object ViewModel) CreateView(string name)
+        {
+            var (viewType, viewModelType) = Views[name];
+            var view = (FrameworkElement)Activator.CreateInstance(viewType);
+            var viewModel = viewModelType == null ? null : ActivatorUtilities.CreateInstance(_services, viewModelType);
+            if (viewModel != null)
+                view.DataContext = viewModel;
+            return (view, viewModel);
+        }
     }
 }
