@@ -5,6 +5,7 @@ using System.Windows;
 using Microsoft.Extensions.DependencyInjection;
 using PelvaZo.Events;
 using PelvaZo.ViewModels;
+using PelvaZo.ViewModels.Dialogs;
 using PelvaZo.Views;
 using Prism.Events;
 using Prism.Regions;
@@ -47,7 +48,22 @@ namespace PelvaZo
             { nameof(ServiceNotRespondingDialogView), (typeof(ServiceNotRespondingDialogView), null) },
             { nameof(CheckForUpdatesView), (typeof(CheckForUpdatesView), null) },
             { nameof(WelcomeToMb5View), (typeof(WelcomeToMb5View), null) },
-            { nameof(SettingsView), (typeof(SettingsView), null) }
+            { nameof(SettingsView), (typeof(SettingsView), null) },
+            { nameof(IdentityView), (typeof(IdentityView), typeof(IdentityViewModel)) },
+            { nameof(IdentityDetailsView), (typeof(IdentityDetailsView), typeof(IdentityDetailsViewModel)) },
+            { nameof(IdentityEmailEntryView), (typeof(IdentityEmailEntryView), typeof(IdentityEmailEntryViewModel)) },
+            { nameof(IdentityVerifyEmailView), (typeof(IdentityVerifyEmailView), typeof(IdentityEmailVerificationViewModel)) },
+            { nameof(IdentityScanInProgressView), (typeof(IdentityScanInProgressView), typeof(IdentityScanInProgressViewModel)) },
+            { nameof(IdentityScanResultsView), (typeof(IdentityScanResultsView), typeof(IdentityScanResultsViewModel)) },
+            { nameof(IdentityScanResultsInfoView), (typeof(IdentityScanResultsInfoView), typeof(IdentityScanResultsInfoViewModel)) },
+            { nameof(IdentityDataBreachesView), (typeof(IdentityDataBreachesView), typeof(IdentityDataBreachesViewModel)) },
+            { nameof(IdentityAccountsView), (typeof(IdentityAccountsView), typeof(IdentityAccountsViewModel)) },
+            { nameof(IdentitySsnView), (typeof(IdentitySsnView), typeof(IdentitySsnViewModel)) },
+            { nameof(IdentityPasswordsView), (typeof(IdentityPasswordsView), typeof(IdentityPasswordsViewModel)) },
+            { nameof(IdentityPersonalInformationView), (typeof(IdentityPersonalInformationView), typeof(IdentityPersonalInformationViewModel)) },
+            { nameof(IdentityCategoryResultsNotFoundView), (typeof(IdentityCategoryResultsNotFoundView), typeof(IdentityCategoryResultsNotFoundViewModel)) },
+            { nameof(IdentityScanErrorView), (typeof(IdentityScanErrorView), typeof(IdentityScanErrorViewModel)) },
+            { nameof(SimpleDialog), (typeof(SimpleDialog), typeof(SimpleDialogViewModel)) }
         };
 
         private ServiceProvider _services;

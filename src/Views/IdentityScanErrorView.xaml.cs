@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace PelvaZo.Views
+{
+    public partial class IdentityScanErrorView : UserControl
+    {
+        public IdentityScanErrorView()
+        {
+            InitializeComponent();
+        }
+    }
+}
