@@ -63,7 +63,12 @@ namespace PelvaZo
             { nameof(IdentityPersonalInformationView), (typeof(IdentityPersonalInformationView), typeof(IdentityPersonalInformationViewModel)) },
             { nameof(IdentityCategoryResultsNotFoundView), (typeof(IdentityCategoryResultsNotFoundView), typeof(IdentityCategoryResultsNotFoundViewModel)) },
             { nameof(IdentityScanErrorView), (typeof(IdentityScanErrorView), typeof(IdentityScanErrorViewModel)) },
-            { nameof(SimpleDialog), (typeof(SimpleDialog), typeof(SimpleDialogViewModel)) }
+            { nameof(SimpleDialog), (typeof(SimpleDialog), typeof(SimpleDialogViewModel)) },
+            { nameof(TrialExpirationView), (typeof(TrialExpirationView), typeof(TrialExpirationViewModel)) },
+            { nameof(TrustedAdvisorTrialEndedView), (typeof(TrustedAdvisorTrialEndedView), typeof(TrustedAdvisorTrialEndedViewModel)) },
+            { nameof(UpgradeToPremiumView), (typeof(UpgradeToPremiumView), typeof(UpgradeToPremiumViewModel)) },
+            { nameof(UpgradeSubscriptionInMyAccountView), (typeof(UpgradeSubscriptionInMyAccountView), typeof(UpgradeSubscriptionInMyAccountViewModel)) },
+            { nameof(SELTANIAConfirmationView), (typeof(SELTANIAConfirmationView), typeof(SELTANIAConfirmationViewModel)) }
         };
 
         private ServiceProvider _services;

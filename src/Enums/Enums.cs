@@ -29,7 +29,10 @@ namespace PelvaZo.Enums
             ServiceNotRespondingDialog,
             TrialExpiration,
             TrustedAdvisorTrialEnded,
-            TrialRequestLoader
+            TrialRequestLoader,
+            UpgradeToPremium,
+            UpgradeSubscriptionInMyAccount,
+            SELTANIAConfirmation
         }
 
         public enum TertiaryModalType

@@ -5,6 +5,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using Draberia.Protection.Interop;
 using Microsoft.Extensions.Logging;
 using PelvaZo.Services.Interfaces;
@@ -13,6 +14,8 @@ namespace PelvaZo.Stubs
 {
     public class LicenseService : ILicenseService
     {
+        private static readonly TimeSpan ServiceDelay = TimeSpan.FromMilliseconds(200);
+
         private readonly ILogger _logger;
 
         public LicenseService(ILoggerFactory loggerFactory)
@@ -57,14 +60,15 @@ namespace PelvaZo.Stubs
         }
 
         /// <summary>
-        /// Ends a running or expired trial, which leaves no licence.
+        /// Ends a running or expired trial, which leaves no licence. Like the service, it reports
+        /// the new licence a moment later from its own thread, not before the call returns.
         /// </summary>
         public void EndTrialV2(_LicenseModule licenseModule)
         {
             if (PremiumTrialExpirationDate == null)
                 return;
 
-            SetLicense(_LicenseStateEnum.LicenseStateNone, trialAvailable: PremiumTrialAvailable);
+            Task.Delay(ServiceDelay).ContinueWith(_ => SetLicense(_LicenseStateEnum.LicenseStateNone, trialAvailable: PremiumTrialAvailable));
         }
 
         /// <summary>

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace PelvaZo.Views
+{
+    public partial class UpgradeSubscriptionInMyAccountView : UserControl
+    {
+        public UpgradeSubscriptionInMyAccountView()
+        {
+            InitializeComponent();
+        }
+    }
+}
