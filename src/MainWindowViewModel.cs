@@ -8,6 +8,7 @@ using PelvaZo.Services.Enums;
 using PelvaZo.Services.Interfaces;
 using Microsoft.Extensions.Logging;
 using PelvaZo.Extensions;
+using PelvaZo.ViewModels.Dialogs;
 using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
