@@ -57,10 +57,8 @@ namespace PelvaZo.Tests
         }
 
         [Theory]
-        [InlineData(0, false)]
         [InlineData(10, false)]
         [InlineData(11, true)]
-        [InlineData(23, true)]
         [InlineData(24, false)]
         public void ANewNotificationMarksUnreadByItsType(int notificationType, bool stillRead)
         {

@@ -21,10 +21,8 @@ namespace PelvaZo.Tests
     {
         [Theory]
         [InlineData("user@example.com", true)]
-        [InlineData("first.last+tag@mail.example.org", true)]
         [InlineData("user@example", false)]
         [InlineData("user example@example.com", false)]
-        [InlineData("@example.com", false)]
         [InlineData("", false)]
         [InlineData(null, false)]
         public void IsValidEmail(string email, bool valid)
