@@ -44,10 +44,12 @@ namespace PelvaZo.Navigation
             if (!_isIdentityOpen)
                 return;
 
+            void Navigate(object _) => _regionManager.RequestNavigate(RegionNames.IdentityRegion, PageViews[page], parameters);
+
             if (_uiContext == null || _uiContext == SynchronizationContext.Current)
-                _regionManager.RequestNavigate(RegionNames.IdentityRegion, PageViews[page], parameters);
+                Navigate(null);
             else
-                _uiContext.Send(_ => _regionManager.RequestNavigate(RegionNames.IdentityRegion, PageViews[page], parameters), null);
+                _uiContext.Send(Navigate, null);
         }
 
         public void IdentityOpened() => _isIdentityOpen = true;
