@@ -20,8 +20,8 @@ namespace PelvaZo
     public partial class App : Application
     {
         /// <summary>
-        /// Navigation name to view type and view model type; a view without a view model shows
-        /// its title only.
+        /// Navigation name to view type and view model type; the views of screens this project does
+        /// not hold show their title only, and those that open as modals can be closed.
         /// </summary>
         private static readonly Dictionary<string, (Type View, Type ViewModel)> Views = new()
         {
@@ -31,23 +31,23 @@ namespace PelvaZo
             { nameof(DashboardWithBlogView), (typeof(DashboardWithBlogView), typeof(SecurityAdvisorCardViewModel)) },
             { nameof(DashboardTeamsView), (typeof(DashboardTeamsView), typeof(SecurityAdvisorCardViewModel)) },
             { nameof(LearnView), (typeof(LearnView), typeof(LearnViewModel)) },
-            { nameof(AboutView), (typeof(AboutView), null) },
-            { nameof(HelpView), (typeof(HelpView), null) },
-            { nameof(NotificationsView), (typeof(NotificationsView), null) },
-            { nameof(MySubscriptionView), (typeof(MySubscriptionView), null) },
-            { nameof(ScannerView), (typeof(ScannerView), null) },
-            { nameof(TrustedAdvisorView), (typeof(TrustedAdvisorView), null) },
-            { nameof(VPNConnectionRulesView), (typeof(VPNConnectionRulesView), null) },
-            { nameof(WelcomeTutorialView), (typeof(WelcomeTutorialView), null) },
-            { nameof(SubscriptionExpiredView), (typeof(SubscriptionExpiredView), null) },
-            { nameof(ActivateSubscriptionView), (typeof(ActivateSubscriptionView), null) },
-            { nameof(ClaimTrialTipsWindowView), (typeof(ClaimTrialTipsWindowView), null) },
-            { nameof(DraberiaPremiumView), (typeof(DraberiaPremiumView), null) },
-            { nameof(SubscriptionExpirationView), (typeof(SubscriptionExpirationView), null) },
-            { nameof(TrialRequestLoaderView), (typeof(TrialRequestLoaderView), null) },
-            { nameof(ServiceNotRespondingDialogView), (typeof(ServiceNotRespondingDialogView), null) },
-            { nameof(CheckForUpdatesView), (typeof(CheckForUpdatesView), null) },
-            { nameof(WelcomeToMb5View), (typeof(WelcomeToMb5View), null) },
+            { nameof(AboutView), (typeof(AboutView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(HelpView), (typeof(HelpView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(NotificationsView), (typeof(NotificationsView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(MySubscriptionView), (typeof(MySubscriptionView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(ScannerView), (typeof(ScannerView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(TrustedAdvisorView), (typeof(TrustedAdvisorView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(VPNConnectionRulesView), (typeof(VPNConnectionRulesView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(WelcomeTutorialView), (typeof(WelcomeTutorialView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(SubscriptionExpiredView), (typeof(SubscriptionExpiredView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(ActivateSubscriptionView), (typeof(ActivateSubscriptionView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(ClaimTrialTipsWindowView), (typeof(ClaimTrialTipsWindowView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(DraberiaPremiumView), (typeof(DraberiaPremiumView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(SubscriptionExpirationView), (typeof(SubscriptionExpirationView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(TrialRequestLoaderView), (typeof(TrialRequestLoaderView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(ServiceNotRespondingDialogView), (typeof(ServiceNotRespondingDialogView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(CheckForUpdatesView), (typeof(CheckForUpdatesView), typeof(TitleOnlyModalViewModel)) },
+            { nameof(WelcomeToMb5View), (typeof(WelcomeToMb5View), typeof(TitleOnlyModalViewModel)) },
             { nameof(SettingsView), (typeof(SettingsView), null) },
             { nameof(IdentityView), (typeof(IdentityView), typeof(IdentityViewModel)) },
             { nameof(IdentityDetailsView), (typeof(IdentityDetailsView), typeof(IdentityDetailsViewModel)) },

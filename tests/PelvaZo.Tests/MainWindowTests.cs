@@ -85,6 +85,18 @@ namespace PelvaZo.Tests
         }
 
         [Fact]
+        public void ATitleOnlyModalClosesItsLayer()
+        {
+            using var app = new Harness();
+            var window = app.Create<MainWindowViewModel>();
+            app.Events.GetEvent<DisplaySecondaryModalEvent>().Publish(SecondaryModalType.DraberiaPremium);
+
+            app.Create<TitleOnlyModalViewModel>().CloseCommand.Execute("Secondary");
+
+            Assert.False(window.IsSecondaryModalDisplayed);
+        }
+
+        [Fact]
         public void ClosingEachLayerClearsItsFlagAndTheLastOverTheDashboardIsReported()
         {
             using var app = new Harness();
