@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Prism.Common;
 
 namespace Prism.Regions
@@ -36,6 +37,15 @@ namespace Prism.Regions
         bool KeepAlive { get; }
     }
 
+    /// <summary>
+    /// KeepAlive = false on a view class drops the view from its region when it is left.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class RegionMemberLifetimeAttribute : Attribute
+    {
+        public bool KeepAlive { get; set; } = true;
+    }
+
     public interface IRegionManager
     {
         IRegionCollection Regions { get; }
@@ -50,6 +60,8 @@ namespace Prism.Regions
         IRegion this[string regionName] { get; }
 
         bool ContainsRegionWithName(string regionName);
+
+        bool Remove(string regionName);
     }
 
     public interface IRegion
@@ -84,6 +96,8 @@ namespace Prism.Regions
         public IRegion this[string regionName] => GetRegion(regionName);
 
         public bool ContainsRegionWithName(string regionName) => _regions.ContainsKey(regionName);
+
+        public bool Remove(string regionName) => _regions.Remove(regionName);
 
         public Region GetRegion(string regionName)
         {
@@ -137,7 +151,7 @@ namespace Prism.Regions
                 _views.Add(next);
             }
 
-            if (previous.View != null && previous.View != next.View && !KeepAlive(previous.ViewModel))
+            if (previous.View != null && previous.View != next.View && !KeepAlive(previous))
                 _views.Remove(previous);
 
             SetActiveView(next.View);
@@ -150,7 +164,7 @@ namespace Prism.Regions
                 return;
 
             var entry = _views.FirstOrDefault(v => v.View == view);
-            if (!KeepAlive(entry.ViewModel))
+            if (!KeepAlive(entry))
                 _views.Remove(entry);
             SetActiveView(null);
         }
@@ -162,7 +176,10 @@ namespace Prism.Regions
                 SetActiveView(null);
         }
 
-        private static bool KeepAlive(object viewModel) => (viewModel as IRegionMemberLifetime)?.KeepAlive ?? true;
+        private static bool KeepAlive((object View, object ViewModel) entry) =>
+            (entry.ViewModel as IRegionMemberLifetime)?.KeepAlive
+            ?? entry.View.GetType().GetCustomAttribute<RegionMemberLifetimeAttribute>()?.KeepAlive
+            ?? true;
 
         private void SetActiveView(object view)
         {

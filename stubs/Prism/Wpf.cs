@@ -10,7 +10,8 @@ namespace Prism.Regions
 {
     /// <summary>
     /// RegionHost.RegionName="name" on a ContentControl shows that region's active view in it
-    /// while the control is loaded.
+    /// while the control is loaded. The region lives as long as its host: it is taken on Loaded
+    /// and leaves the RegionManager on Unloaded, so the next navigation or host starts a fresh one.
     /// </summary>
     public static class RegionHost
     {
@@ -28,11 +29,13 @@ namespace Prism.Regions
             if (element is not ContentControl host || RegionManager == null)
                 return;
 
-            var region = RegionManager.GetRegion((string)e.NewValue);
+            var name = (string)e.NewValue;
+            Region region = null;
             void Show(object sender, EventArgs args) => host.Content = region.ActiveViews.FirstOrDefault();
 
             host.Loaded += (_, _) =>
             {
+                region = RegionManager.GetRegion(name);
                 region.ActiveViewsChanged += Show;
                 Show(region, EventArgs.Empty);
             };
@@ -40,6 +43,8 @@ namespace Prism.Regions
             {
                 region.ActiveViewsChanged -= Show;
                 host.Content = null;
+                if (RegionManager.ContainsRegionWithName(name) && RegionManager.GetRegion(name) == region)
+                    RegionManager.Remove(name);
             };
         }
     }

@@ -27,6 +27,8 @@ namespace PelvaZo.Tests
 
         public bool ContainsRegionWithName(string regionName) => _regions.ContainsKey(regionName);
 
+        public bool Remove(string regionName) => _regions.Remove(regionName);
+
         public void RequestNavigate(string regionName, string target) => RequestNavigate(regionName, target, null);
 
         public void RequestNavigate(string regionName, string target, NavigationParameters navigationParameters)
