@@ -1,7 +1,8 @@
 // Stand-in for the protection service's licensing and for the licence server, which this machine
 // cannot have. It reports the licence of a fresh, unpaid install: no premium, identity or VPN
-// features, no trial available and no trial date. Check() asks the licence server, which refuses,
-// so nothing changes. Only a test's own call to SetLicense gives it another state.
+// features, no trial available, no trial date and no upgrade link. Check() asks the licence
+// server, which refuses, so nothing changes. Only a test's own call to SetLicense gives it another
+// state.
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -47,7 +48,7 @@ namespace PelvaZo.Stubs
 
         public DateTime? PremiumTrialExpirationDate { get; private set; }
 
-        public string UpgradeLink => null;
+        public string UpgradeLink { get; private set; }
 
         /// <summary>
         /// Stable for a machine: derived from its name.
@@ -68,13 +69,14 @@ namespace PelvaZo.Stubs
             if (PremiumTrialExpirationDate == null)
                 return;
 
-            Task.Delay(ServiceDelay).ContinueWith(_ => SetLicense(_LicenseStateEnum.LicenseStateNone, trialAvailable: PremiumTrialAvailable));
+            Task.Delay(ServiceDelay).ContinueWith(_ => SetLicense(_LicenseStateEnum.LicenseStateNone, trialAvailable: PremiumTrialAvailable, upgradeLink: UpgradeLink));
         }
 
         /// <summary>
-        /// For tests only: sets the licence and raises the change events of what changed.
+        /// For tests only: sets the licence and its upgrade link, and raises the change events of
+        /// what changed.
         /// </summary>
-        public void SetLicense(_LicenseStateEnum licenseState, bool premium = false, bool identity = false, bool vpn = false, DateTime? trialExpirationDate = null, bool trialAvailable = false)
+        public void SetLicense(_LicenseStateEnum licenseState, bool premium = false, bool identity = false, bool vpn = false, DateTime? trialExpirationDate = null, bool trialAvailable = false, string upgradeLink = null)
         {
             var licenseChanged = licenseState != LicenseStatePremium || premium != HasPremiumFeatures || identity != HasIdentityFeatures;
             var vpnChanged = vpn != HasVPNFeatures;
@@ -87,6 +89,7 @@ namespace PelvaZo.Stubs
             HasVPNFeatures = vpn;
             PremiumTrialExpirationDate = trialExpirationDate;
             PremiumTrialAvailable = trialAvailable;
+            UpgradeLink = upgradeLink;
 
             if (licenseChanged)
                 LicenseStatePremiumChanged?.Invoke(licenseState);

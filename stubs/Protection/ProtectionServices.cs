@@ -1,12 +1,16 @@
 // Stand-ins for the parts of the Draberia protection service that the program talks to, which
 // this machine cannot have. They report a fresh install: no scan has run, nothing is locked, no
-// notification has come. Where the service raises an event, a public method here raises it.
+// notification has come. Where the service does something the client sees, a public method here
+// does it and raises or publishes what the client's connection to the service would.
 using System;
+using Draberia.Protection.Interop;
 using Microsoft.Extensions.Logging;
+using PelvaZo.Events;
 using PelvaZo.Services.Dto.Notifications;
 using PelvaZo.Services.Enums;
 using PelvaZo.Services.Interfaces;
 using PelvaZo.Services.Notifications;
+using Prism.Events;
 
 namespace PelvaZo.Stubs
 {
@@ -19,21 +23,52 @@ namespace PelvaZo.Stubs
 
     public class ScanService : IScanService
     {
-        public ScanState ScanState => ScanState.Idle;
+        private readonly IEventAggregator _eventAggregator;
 
-        public int ThreatsDetected => 0;
+        public ScanService(IEventAggregator eventAggregator)
+        {
+            _eventAggregator = eventAggregator;
+        }
+
+        public ScanState ScanState { get; private set; } = ScanState.Idle;
+
+        public int ThreatsDetected { get; private set; }
+
+        public DateTime? LastScanTime { get; private set; }
+
+        /// <summary>
+        /// A scan that the service finished, with the threats it found.
+        /// </summary>
+        public void FinishScan(int threatsDetected)
+        {
+            ScanState = ScanState.Completed;
+            ThreatsDetected = threatsDetected;
+            LastScanTime = DateTime.Now;
+            _eventAggregator.GetEvent<ScanStateOrPhaseChangedEvent>().Publish((ScanState.Completed, default(_ScanPhase)));
+        }
     }
 
     public class ScannerController : IScannerController
     {
-        public DateTime? GetLastScanTime() => null;
+        private readonly ScanService _scanService;
+
+        public ScannerController(ScanService scanService)
+        {
+            _scanService = scanService;
+        }
+
+        public DateTime? GetLastScanTime() => _scanService.LastScanTime;
     }
 
     public class TamperProtectionService : ITamperProtectionService
     {
-        public bool IsMySubscriptionLocked(bool askForPassword) => false;
+        public bool MySubscriptionLocked { get; set; }
 
-        public bool IsSettingsNodeLocked(bool askForPassword) => false;
+        public bool SettingsLocked { get; set; }
+
+        public bool IsMySubscriptionLocked(bool askForPassword) => MySubscriptionLocked;
+
+        public bool IsSettingsNodeLocked(bool askForPassword) => SettingsLocked;
     }
 
     public class PoliciesService : IPoliciesService
@@ -88,8 +123,25 @@ namespace PelvaZo.Stubs
 
     public class MBAMService : IMBAMService
     {
+        private readonly IEventAggregator _eventAggregator;
+
+        public MBAMService(IEventAggregator eventAggregator)
+        {
+            _eventAggregator = eventAggregator;
+        }
+
         public string ShortProductName => "Draberia";
 
         public string LongProductName => "Draberia Premium";
+
+        /// <summary>
+        /// The service stopped answering.
+        /// </summary>
+        public void StopResponding() => _eventAggregator.GetEvent<ServiceNotRespondingEvent>().Publish();
+
+        /// <summary>
+        /// The service offers an update.
+        /// </summary>
+        public void OfferUpdate() => _eventAggregator.GetEvent<CheckForUpdatesEvent>().Publish(new CheckForUpdatesOptions());
     }
 }

@@ -1,16 +1,13 @@
 using System.Linq;
 using System.Threading;
 using Draberia.Protection.Interop;
-using Microsoft.Extensions.DependencyInjection;
 using PelvaZo.Core.Enums;
 using PelvaZo.Core.Events;
 using PelvaZo.Enums;
 using PelvaZo.Events;
 using PelvaZo.Services.Dto;
-using PelvaZo.Services.Interfaces;
 using PelvaZo.Stubs;
 using PelvaZo.ViewModels;
-using Prism.Regions;
 using Xunit;
 using static PelvaZo.Enums.Enums;
 
@@ -67,6 +64,25 @@ namespace PelvaZo.Tests
             var premium = app.Regions.Requests.Single(r => r.Region == "MainWindowSecondaryModalRegion");
             Assert.Equal("DraberiaPremiumView", premium.Target);
             Assert.True(premium.Parameters.GetValue<bool>("isAffiliate"));
+        }
+
+        [Fact]
+        public void AScanWithThreatsOpensTheThreatsPageAtStartAndWhenItFinishes()
+        {
+            using var app = new Harness();
+            app.Settings.AddOrUpdate<ApplicationSettings>(m => m.CountOnboardingSeen = 1);
+            var scans = app.Get<ScanService>();
+            scans.FinishScan(2);
+            app.Create<MainWindowViewModel>();
+
+            app.Events.GetEvent<MainWindowOpened>().Publish();
+            scans.FinishScan(0);
+            scans.FinishScan(3);
+
+            var scanner = app.Regions.Requests.Where(r => r.Region == "MainWindowPrimaryModalRegion").ToArray();
+            Assert.Equal(new[] { "ScannerView", "ScannerView" }, scanner.Select(r => r.Target));
+            Assert.Equal(ScannerEnums.ScannerPage.Threats, scanner[0].Parameters.GetValue<ScannerEnums.ScannerPage>("scannerPage"));
+            Assert.Null(scanner[1].Parameters);
         }
 
         [Fact]
@@ -140,8 +156,8 @@ namespace PelvaZo.Tests
         [Fact]
         public void HiddenIdentityAndLockedSettingsNavigateNowhere()
         {
-            using var app = new Harness("{ \"Identity\": [ \"HideIdentityModule\" ] }",
-                services => services.AddSingleton<ITamperProtectionService>(new LockedTamperProtection()));
+            using var app = new Harness("{ \"Identity\": [ \"HideIdentityModule\" ] }");
+            app.Get<TamperProtectionService>().SettingsLocked = true;
             app.Create<MainWindowViewModel>();
             var closes = app.Count<CloseSecondaryModalEvent>();
 
@@ -233,13 +249,6 @@ namespace PelvaZo.Tests
 
             Assert.True(window.IsWelcomeScreenDisplayed);
             Assert.True(SpinWait.SpinUntil(() => !window.IsWelcomeScreenDisplayed, 5000));
-        }
-
-        private class LockedTamperProtection : ITamperProtectionService
-        {
-            public bool IsMySubscriptionLocked(bool askForPassword) => true;
-
-            public bool IsSettingsNodeLocked(bool askForPassword) => true;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using PelvaZo.Enums;
 using PelvaZo.Events;
@@ -23,6 +24,23 @@ namespace PelvaZo.Tests
 
             Assert.Equal((70, 85), (card.PreviousScore, card.Score));
             Assert.Equal(85, scores.LastSeenScore);
+        }
+
+        [Fact]
+        public void TheFirstScanShowsTheProtectionScoreInsteadOfScanNow()
+        {
+            using var app = new Harness();
+            app.Settings.AddOrUpdate<SecurityAdvisorSettings>(s => s.TrustedAdvisorTrialEndedConfirmed = true);
+            var card = app.Create<SecurityAdvisorCardViewModel>();
+            var changed = new List<string>();
+            card.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+            Assert.True(card.ShowScanNow);
+
+            app.Get<ScanService>().FinishScan(0);
+
+            Assert.Contains(nameof(card.HasFirstScan), changed);
+            Assert.True(card.ShowProtectionScore);
+            Assert.False(card.ShowScanNow);
         }
 
         [Fact]
