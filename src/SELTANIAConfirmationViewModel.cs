@@ -87,11 +87,15 @@ namespace PelvaZo.ViewModels {
                 using var response = await client.GetStreamAsync(_environmentService.SupportToolUrl);
                 using var dest = new FileStream(fileName, FileMode.OpenOrCreate);
                 await response.CopyToAsync(dest);
+                dest.Close();
                 IsDownloading = false;
                 _osFacilities.LaunchProcess(fileName, "", ProcessWindowStyle.Hidden);
             }
             catch (Exception ex) {
                 _logger.Error(ex, "Error downloading Support Tool. Showing error dialog.");
+                if (IsDownloading && File.Exists(fileName)) {
+                    File.Delete(fileName);
+                }
                 IsDownloading = false;
                 ShowDownloadErrorDialog();
             }
@@ -102,7 +106,6 @@ namespace PelvaZo.ViewModels {
             var dialogParams = new DialogParameters();
             dialogParams.Add("header", TranslationService.GetValue("DownloadSupportTool"));
             dialogParams.Add("body", TranslationService.GetValue("DownloadSupportToolError"));
-            dialogParams.Add("title", "Download support tool error");
             dialogParams.Add("buttonTextPrimary", TranslationService.GetValue("Ok"));
             dialogParams.Add("buttonResultPrimary", ButtonResult.OK);
             dialogParams.Add("title", TranslationService.GetValue("DownloadSupportTool"));

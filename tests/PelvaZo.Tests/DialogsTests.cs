@@ -155,13 +155,20 @@ namespace PelvaZo.Tests
                     var context = await server.GetContextAsync();
                     if (context.Request.Url.AbsolutePath == "/support-tool")
                         context.Response.OutputStream.Write(new byte[] { 1, 2, 3 });
+                    else if (context.Request.Url.AbsolutePath == "/partial")
+                    {
+                        context.Response.ContentLength64 = 10;
+                        context.Response.OutputStream.Write(new byte[] { 1, 2, 3 });
+                        context.Response.Abort();
+                        continue;
+                    }
                     else
                         context.Response.StatusCode = 404;
                     context.Response.Close();
                 }
             });
 
-            foreach (var (link, downloaded) in new[] { ("support-tool", true), ("missing", false) })
+            foreach (var (link, downloaded) in new[] { ("support-tool", true), ("missing", false), ("partial", false) })
             {
                 using var app = new Harness(replace: services => services.AddSingleton<IEnvironmentService>(new SupportToolLink($"http://127.0.0.1:{port}/{link}")));
                 var closes = app.Count<CloseSecondaryModalEvent>();
@@ -173,7 +180,7 @@ namespace PelvaZo.Tests
                 Assert.Equal(downloaded ? new[] { file } : Array.Empty<string>(), app.Os.LaunchedFiles);
                 if (downloaded)
                 {
-                    Assert.Equal(new byte[] { 1, 2, 3 }, await File.ReadAllBytesAsync(file));
+                    Assert.Equal(new byte[] { 1, 2, 3 }, app.Os.LaunchedContents[0]);
                     app.Create<SELTANIAConfirmationViewModel>().YesCommand.Execute("buttonYes");
                     Assert.Equal(new[] { file, file }, app.Os.LaunchedFiles);
                     Assert.Equal(2, closes());
@@ -183,7 +190,8 @@ namespace PelvaZo.Tests
                     var dialog = app.Dialogs.Dialogs.Single();
                     Assert.Equal("SimpleDialog", dialog.Name);
                     Assert.Equal(TranslationService.GetValue("DownloadSupportToolError"), dialog.Parameters.GetValue<string>("body"));
-                    Assert.Equal("Download support tool error", dialog.Parameters.GetValue<string>("title"));
+                    Assert.Equal(TranslationService.GetValue("DownloadSupportTool"), dialog.Parameters.GetValue<string>("title"));
+                    Assert.False(File.Exists(file));
                 }
             }
 

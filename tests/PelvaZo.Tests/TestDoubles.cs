@@ -99,7 +99,16 @@ namespace PelvaZo.Tests
 
         public string GetDownloadsFolderLocation() => DownloadsFolder;
 
-        public void LaunchProcess(string fileName, string arguments, ProcessWindowStyle windowStyle) => LaunchedFiles.Add(fileName);
+        /// <summary>
+        /// What each launched file held when it was launched.
+        /// </summary>
+        public List<byte[]> LaunchedContents { get; } = new();
+
+        public void LaunchProcess(string fileName, string arguments, ProcessWindowStyle windowStyle)
+        {
+            LaunchedFiles.Add(fileName);
+            LaunchedContents.Add(File.ReadAllBytes(fileName));
+        }
 
         public bool IsSafeMode() => false;
     }
