@@ -96,13 +96,12 @@ namespace PelvaZo.ViewModels
         {
             int breachCount = 0;
 
-            // Both lists must be non-null to count anything. If either is null the total stays 0
-            // and the page reports no exposure.
-            if (_identityCacheService.IdentityScanResults.DataBreaches != null && _identityCacheService.IdentityScanResults.Accounts != null)
+            // A missing list counts as empty.
+            if (_identityCacheService.IdentityScanResults.DataBreaches != null || _identityCacheService.IdentityScanResults.Accounts != null)
             {
                 // Exposed accounts count toward the total alongside breaches, for example 2
                 // breaches plus 1 account gives 3.
-                breachCount = _identityCacheService.IdentityScanResults.DataBreaches.Count + _identityCacheService.IdentityScanResults.Accounts.Count;
+                breachCount = (_identityCacheService.IdentityScanResults.DataBreaches?.Count ?? 0) + (_identityCacheService.IdentityScanResults.Accounts?.Count ?? 0);
             }
 
             if (breachCount > 0)

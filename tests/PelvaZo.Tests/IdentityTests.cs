@@ -144,19 +144,20 @@ namespace PelvaZo.Tests
         [InlineData(0, 1, false, "YourDataIsExposed")]
         [InlineData(0, 0, true, "YourDataIsNotExposed")]
         [InlineData(2, 1, true, "YourDataExposureHistory")]
-        public void TheFootprintResultCountsBreachesAndAccounts(int breaches, int accounts, bool identityFeatures, string key)
+        [InlineData(2, null, false, "YourDataIsExposed")]
+        public void TheFootprintResultCountsBreachesAndAccounts(int breaches, int? accounts, bool identityFeatures, string key)
         {
             using var app = new Harness();
             app.License.SetLicense(_LicenseStateEnum.LicenseStateNone, identity: identityFeatures);
             app.Get<IIdentityCacheService>().UpdateScanResults(new IdentityScanResultsDto
             {
                 DataBreaches = Enumerable.Repeat(new DataBreachDto("Shop", "2021-07-02", new()), breaches).ToList(),
-                Accounts = Enumerable.Repeat(new AccountDto("shop.example", "sam"), accounts).ToList()
+                Accounts = accounts == null ? null : Enumerable.Repeat(new AccountDto("shop.example", "sam"), accounts.Value).ToList()
             });
             var results = app.Create<IdentityScanResultsViewModel>();
 
             Assert.Equal(TranslationService.GetValue(key), results.FootprintResult);
-            Assert.Equal(breaches + accounts > 0, results.BreachesFound);
+            Assert.Equal(breaches + (accounts ?? 0) > 0, results.BreachesFound);
         }
 
         [Fact]
