@@ -61,7 +61,11 @@ namespace PelvaZo.ViewModels
             {
                 _eventAggregator.GetEvent<MainWindowActivated>().Subscribe(OnMainWindowActivated),
                 _eventAggregator.GetEvent<ScanStateOrPhaseChangedEvent>().Subscribe(_ =>
-                    RaisePropertyChanged(nameof(HasFirstScan)))
+                {
+                    RaisePropertyChanged(nameof(HasFirstScan));
+                    RaisePropertyChanged(nameof(ShowProtectionScore));
+                    RaisePropertyChanged(nameof(ShowScanNow));
+                })
             };
 
             // ScoreUpdated may be raised from any thread; the handler marshals it onto the
@@ -205,6 +209,7 @@ namespace PelvaZo.ViewModels
         {
             _trustedAdvisorScoreService.ScoreUpdated -= ExecuteUpdateScoreCommand;
             _licenseService.LicenseStatePremiumChanged -= OnLicenseStatePremiumChanged;
+            _mbSettings.SettingsChanged -= OnMbSettingsChanged;
             // Tolerates null entries. Clear makes a repeated call do nothing.
             _disposables.ForEach(x => x?.Dispose());
             _disposables.Clear();

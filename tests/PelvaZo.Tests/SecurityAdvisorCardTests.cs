@@ -38,7 +38,7 @@ namespace PelvaZo.Tests
 
             app.Get<ScanService>().FinishScan(0);
 
-            Assert.Contains(nameof(card.HasFirstScan), changed);
+            Assert.Equal(new[] { nameof(card.HasFirstScan), nameof(card.ShowProtectionScore), nameof(card.ShowScanNow) }, changed);
             Assert.True(card.ShowProtectionScore);
             Assert.False(card.ShowScanNow);
         }
