@@ -102,7 +102,7 @@ namespace PelvaZo.ViewModels
         /// The event argument is ignored; all three flags are re-read from the services, and
         /// HideIdentityScan must be raised too because it depends on HasIdentityFeatures.
         /// </summary>
-        private void OnLicenseStatePremiumChanged(Draberia.Protection.Interop._LicenseStateEnum obj)
+        private void OnLicenseStatePremiumChanged(Draberia.Protection.Interop._LicenseStateEnum licenseState)
         {
             RaisePropertyChanged(nameof(HasPremiumFeatures));
             RaisePropertyChanged(nameof(HasIdentityFeatures));

@@ -34,18 +34,18 @@ namespace PelvaZo.ViewModels
         private readonly IDialogService _dialogService;
         private DelegateCommand<string> _takeActionCommand;
         private DelegateCommand<string> _manageIdentityCommand;
-        private DelegateCommand<string> _startAnotherScan;
+        private DelegateCommand<string> _startAnotherScanCommand;
         private DelegateCommand<string> _doneCommand;
 
         private readonly string _rootTelemetry = "pageDFPScanReport";
 
-        public IdentityScanResultsViewModel(IAmplitudeService amplitudeService, IRegionManager regionManager, ILicenseService licenseService, IIdentityCacheService identityCacheService, IOSFacilities oSFacilities, IEnvironmentService environmentService, IIdentityNavigator identityNavigator, IDialogService dialogService)
+        public IdentityScanResultsViewModel(IAmplitudeService amplitudeService, IRegionManager regionManager, ILicenseService licenseService, IIdentityCacheService identityCacheService, IOSFacilities osFacilities, IEnvironmentService environmentService, IIdentityNavigator identityNavigator, IDialogService dialogService)
         {
             _amplitudeService = amplitudeService;
             _regionManager = regionManager;
             _identityCacheService = identityCacheService;
             _licenseService = licenseService;
-            _osFacilities = oSFacilities;
+            _osFacilities = osFacilities;
             _environmentService = environmentService;
             _identityNavigator = identityNavigator;
             _dialogService = dialogService;
@@ -88,7 +88,7 @@ namespace PelvaZo.ViewModels
 
         public DelegateCommand<string> ManageIdentityCommand => _manageIdentityCommand = _manageIdentityCommand ?? new DelegateCommand<string>(ExecuteManageIdentityCommand);
 
-        public DelegateCommand<string> StartAnotherScanCommand => _startAnotherScan = _startAnotherScan ?? new DelegateCommand<string>(ExecuteStartAnotherScan);
+        public DelegateCommand<string> StartAnotherScanCommand => _startAnotherScanCommand = _startAnotherScanCommand ?? new DelegateCommand<string>(ExecuteStartAnotherScan);
 
         public DelegateCommand<string> DoneCommand => _doneCommand = _doneCommand ?? new DelegateCommand<string>(ExecuteDoneCommand);
 

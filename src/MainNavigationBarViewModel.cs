@@ -144,7 +144,7 @@ namespace PelvaZo.ViewModels
             _eventAggregator.GetEvent<DisplaySecondaryModalEvent>().Publish(SecondaryModalType.ClaimTrialTipsWindow, navParams);
         }
 
-        private void OnLicenseStatePremiumChanged(_LicenseStateEnum obj)
+        private void OnLicenseStatePremiumChanged(_LicenseStateEnum licenseState)
         {
             RaisePropertyChanged(nameof(ShowClaimTrialButton));
             // ShowIdentityFeature depends only on customization, so it is re-raised here in case
@@ -152,6 +152,6 @@ namespace PelvaZo.ViewModels
             RaisePropertyChanged(nameof(ShowIdentityFeature));
         }
 
-        private void OnTrialAvailableChanged(bool obj) => RaisePropertyChanged(nameof(ShowClaimTrialButton));
+        private void OnTrialAvailableChanged(bool trialAvailable) => RaisePropertyChanged(nameof(ShowClaimTrialButton));
     }
 }

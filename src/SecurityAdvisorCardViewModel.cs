@@ -173,10 +173,10 @@ namespace PelvaZo.ViewModels
 
         private void OpenThisPcTab()
         {
-            var theParam = new NavigationParameters();
-            theParam.Add("tab", SecurityAdvisorTab.ThisPc);
-            theParam.Add("source", "cardTrustedAdvisor");
-            _eventAggregator.GetEvent<DisplayPrimaryModalEvent>().Publish(PrimaryModalType.TrustedAdvisor, theParam);
+            var navigationParameters = new NavigationParameters();
+            navigationParameters.Add("tab", SecurityAdvisorTab.ThisPc);
+            navigationParameters.Add("source", "cardTrustedAdvisor");
+            _eventAggregator.GetEvent<DisplayPrimaryModalEvent>().Publish(PrimaryModalType.TrustedAdvisor, navigationParameters);
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace PelvaZo.ViewModels
             _disposables.Clear();
         }
 
-        private void OnLicenseStatePremiumChanged(_LicenseStateEnum c)
+        private void OnLicenseStatePremiumChanged(_LicenseStateEnum licenseState)
         {
             RaisePropertyChanged(nameof(IsLicensed));
         }

@@ -166,9 +166,9 @@ namespace PelvaZo.ViewModels
         /// </summary>
         private void ExecuteTryPremiumCommand(string automationId)
         {
-            var theParam = new NavigationParameters();
-            theParam.Add("navigationSource", _rootTelemetry);
-            _eventAggregator.GetEvent<DisplaySecondaryModalEvent>().Publish(SecondaryModalType.TrialRequestLoader, theParam);
+            var navigationParameters = new NavigationParameters();
+            navigationParameters.Add("navigationSource", _rootTelemetry);
+            _eventAggregator.GetEvent<DisplaySecondaryModalEvent>().Publish(SecondaryModalType.TrialRequestLoader, navigationParameters);
         }
 
         private void ExecuteTryPremiumPlusCommand(string automationId)
