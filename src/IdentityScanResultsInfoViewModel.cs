@@ -176,7 +176,7 @@ namespace PelvaZo.ViewModels
             {
                 // Exactly one item whose name matches ends up selected, and every other item is
                 // cleared.
-                item.IsSelected = object.Equals(item.Name, name);
+                item.IsSelected = item.Name == name;
             }
         }
     }

@@ -255,7 +255,7 @@ namespace PelvaZo.ViewModels
         /// while the center is closed.
         /// </summary>
         private bool Filter(IRawNotification rawNotification) =>
-            !_isNotificationsCenterOpened && (int)rawNotification.NotificationType is < 11 or 24;
+            !_isNotificationsCenterOpened && rawNotification.NotificationType is < 11 or 24;
 
         private void OnReadStateChanged()
         {

@@ -73,8 +73,7 @@ namespace PelvaZo.ViewModels {
             string downloadsFolderString = _osFacilities.GetDownloadsFolderLocation();
             var fileName = Path.Join(downloadsFolderString, SELTANIA_FILENAME);
 
-            var fileExists = File.Exists(fileName);
-            if (fileExists) {
+            if (File.Exists(fileName)) {
                 _osFacilities.LaunchProcess(fileName, "", ProcessWindowStyle.Hidden);
                 _eventAggregator.GetEvent<CloseSecondaryModalEvent>().Publish();
                 return;

@@ -57,7 +57,7 @@ namespace PelvaZo.ViewModels
             _mbSettings = mbSettings;
             // The subscription tokens are kept so ExecuteUnsubscribeServices can dispose of them
             // together.
-            _disposables ??= new List<IDisposable>
+            _disposables = new List<IDisposable>
             {
                 _eventAggregator.GetEvent<MainWindowActivated>().Subscribe(OnMainWindowActivated),
                 _eventAggregator.GetEvent<ScanStateOrPhaseChangedEvent>().Subscribe(_ =>
@@ -184,10 +184,7 @@ namespace PelvaZo.ViewModels
         /// </summary>
         private void OnMainWindowActivated()
         {
-            var regionIsPresent = _regionManager.Regions.ContainsRegionWithName(
-                "SecurityAdvisorDetailsRegion"
-                );
-            if (regionIsPresent)
+            if (_regionManager.Regions.ContainsRegionWithName("SecurityAdvisorDetailsRegion"))
             {
                 _securityAdvisorService.UpdateOnDemandStates();
             }

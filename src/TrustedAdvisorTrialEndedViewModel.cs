@@ -136,7 +136,7 @@ namespace PelvaZo.ViewModels
         {
             // Each entry pairs a feature title with its benefit description, both already
             // translated.
-            var premiumFeatures = new List<PremiumFeature>
+            return new List<PremiumFeature>
             {
                 new PremiumFeature(TranslationService.GetValue("MalwareAndPupProtection"), TranslationService.GetValue("PreventsNewThreats")),
                 new PremiumFeature(TranslationService.GetValue("WebProtection"), TranslationService.GetValue("BlocksFakeScamWebsites")),
@@ -145,8 +145,6 @@ namespace PelvaZo.ViewModels
                 new PremiumFeature(TranslationService.GetValue("Tamperprotection"), TranslationService.GetValue("PasswordProtectsDraberiaApp")),
                 new PremiumFeature(TranslationService.GetValue("AutomaticScans"), TranslationService.GetValue("ScansAndCleansDevice"))
             };
-
-            return premiumFeatures;
         }
 
         #endregion
