@@ -241,8 +241,8 @@ namespace PelvaZo.ViewModels
             CodeResent = false;
             IsResendingCode = true;
 
-            IdentityTriggerEmailVerificationCode verifyEmailModel = new IdentityTriggerEmailVerificationCode { Data = Email };
-            var sendEmailResult = await _identityApi.PostTriggerEmailVerificationCode(verifyEmailModel);
+            IdentityTriggerEmailVerificationCode triggerEmailVerificationCode = new IdentityTriggerEmailVerificationCode { Data = Email };
+            var sendEmailResult = await _identityApi.PostTriggerEmailVerificationCode(triggerEmailVerificationCode);
 
             IsResendingCode = false;
             var timeSpan = TimeSpan.FromSeconds(60);

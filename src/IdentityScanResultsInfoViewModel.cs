@@ -72,7 +72,7 @@ namespace PelvaZo.ViewModels
             // throw on the next line. A null list inside it only yields a count of zero.
             IdentityScanResultsModel scanResults = _identityCacheService.IdentityScanResults;
             List<DataBreachViewModel> dataBreaches = scanResults.DataBreaches;
-            List<PersonalInformationItemViewModel> scanResultPersonalsInformation = scanResults.PersonalInformationItems;
+            List<PersonalInformationItemViewModel> scanResultPersonalInformation = scanResults.PersonalInformationItems;
             List<PersonalInformationItemViewModel> scanResultSsns = scanResults.Ssns;
             List<PasswordViewModel> scanResultPasswords = scanResults.Passwords;
             List<AccountViewModel> scanResultAccounts = scanResults.Accounts;
@@ -84,7 +84,7 @@ namespace PelvaZo.ViewModels
                 new IdentityScanResultsCategoryViewModel(IdentityScanResultCategoryName.DataBreaches, dataBreaches?.Count ?? 0),
                 new IdentityScanResultsCategoryViewModel(IdentityScanResultCategoryName.SSN, scanResultSsns?.Count ?? 0),
                 new IdentityScanResultsCategoryViewModel(IdentityScanResultCategoryName.Passwords, scanResultPasswords?.Count ?? 0),
-                new IdentityScanResultsCategoryViewModel(IdentityScanResultCategoryName.PersonalInformation, scanResultPersonalsInformation?.Count ?? 0),
+                new IdentityScanResultsCategoryViewModel(IdentityScanResultCategoryName.PersonalInformation, scanResultPersonalInformation?.Count ?? 0),
                 new IdentityScanResultsCategoryViewModel(IdentityScanResultCategoryName.Accounts, scanResultAccounts?.Count ?? 0)
             };
             // Categories has no setter, so the view learns of the new list only through this

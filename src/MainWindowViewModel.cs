@@ -501,9 +501,8 @@ namespace PelvaZo.ViewModels
 
         private void OnCheckForUpdatesEvent(CheckForUpdatesOptions options)
         {
-            // The name is inverted: this is true once onboarding has been seen, and updates are
-            // offered only then.
-            var showOnboardingScreen = _mbSettings.GetModel<Services.Dto.ApplicationSettings>().CountOnboardingSeen > 0;
+            // Updates are offered only once onboarding has been seen.
+            var onboardingSeen = _mbSettings.GetModel<Services.Dto.ApplicationSettings>().CountOnboardingSeen > 0;
 
             // Blocks a second check-for-updates screen only when the secondary region already
             // shows one; any other secondary modal is replaced.
@@ -515,7 +514,7 @@ namespace PelvaZo.ViewModels
 
             // Skip when onboarding has not been seen, when an update check is already showing, or
             // when forced activation is pending.
-            if (!showOnboardingScreen
+            if (!onboardingSeen
                 || !canShowCheckForUpdateDialog
                 || showDraberiaPremiumDialog)
                 return;
