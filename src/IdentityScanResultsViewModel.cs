@@ -94,15 +94,9 @@ namespace PelvaZo.ViewModels
 
         private string GetFootprintResult()
         {
-            int breachCount = 0;
-
-            // A missing list counts as empty.
-            if (_identityCacheService.IdentityScanResults.DataBreaches != null || _identityCacheService.IdentityScanResults.Accounts != null)
-            {
-                // Exposed accounts count toward the total alongside breaches, for example 2
-                // breaches plus 1 account gives 3.
-                breachCount = (_identityCacheService.IdentityScanResults.DataBreaches?.Count ?? 0) + (_identityCacheService.IdentityScanResults.Accounts?.Count ?? 0);
-            }
+            // A missing list counts as empty. Exposed accounts count toward the total alongside
+            // breaches, for example 2 breaches plus 1 account gives 3.
+            int breachCount = (_identityCacheService.IdentityScanResults.DataBreaches?.Count ?? 0) + (_identityCacheService.IdentityScanResults.Accounts?.Count ?? 0);
 
             if (breachCount > 0)
             {
